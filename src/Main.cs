@@ -162,6 +162,7 @@ public class Main : MonoBehaviour
         // Main.instance.
         instance = this;
         machine = new ObjectStateMachine<Main>(this);
+        Tr.LoadFromTextAsset("translations");
         audioSource = GetComponent<AudioSource>();
 
         // Clear some flags in session store
@@ -232,7 +233,7 @@ public class Main : MonoBehaviour
 
     void HandleAchievementsManagerNotify(AchievementsManager.Message what, object[] args)
     {
-        if (what == AchievementsManager.Message.LastPublicMethodCalled)
+        if (what == AchievementsManager.Message.Achieved)
         {
             ReportProgressesAndScoresToSocialManager();
         }
@@ -240,7 +241,7 @@ public class Main : MonoBehaviour
 
     void HandleSocialManagerNotify(SocialManager.Message what, object[] args)
     {
-        if (what == SocialManager.Message.ConnectedToGooglePlayGames)
+        if (what == SocialManager.Message.Connected)
         {
             settings.Set("gpgLoginAtStartup", true);
             session.Set("gpgConnected", true);
@@ -315,7 +316,7 @@ public class Main : MonoBehaviour
             SocialNetworksUtils.facebookUseKatanaFacewebModalUriScheme = config.Get<bool>("SocialNetworksUtils.facebookUseKatanaFacewebModalUriScheme", false);
         }
         // AdManager
-        if (all || key == "adconf")
+        if (all || key == "admanager")
         {
             adManager.Configure(config.Get<XElement>("admanager", null));
         }
@@ -357,7 +358,7 @@ public class Main : MonoBehaviour
 
     void HandleIABManagerNotify(IABManager.Message what, object[] args)
     {
-        if (what == IABManager.Message.InitializationSucceeded)
+        if (what == IABManager.Message.InventoryRefreshed)
         {
             if (iabManager.inventory != null)
             {

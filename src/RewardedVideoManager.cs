@@ -1,3 +1,4 @@
+using Fenvaria;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -146,9 +146,8 @@ public class Tr {
 
 		if(val == null) {
 			Log.print("[!] Tr: can't resolve key: " + key);
-			// An unresolved key yields null, not the key, so callers that show text must handle
-			// null.
-			return val;
+			// An unresolved key comes back, lower-cased.
+			return key;
 		}
 		
 		if(val.Length==0) {
@@ -252,10 +251,9 @@ public class Tr {
 				// key and locale are joined with newlines.
 				string val = trimmed.Substring(p+1);
 				
-				// Concatenating a null context with a string gives the prefix, never null, so a
-				// line before any key is stored under the block prefix alone.
+				// A text line before any key has no key to go under.
 				string cxt = contexts.Peek() + context;
-				if(cxt != null) {
+				if(context != null) {
 					// GetDictionary is indexed by the first word of the line, so that word must be
 					// a locale name like "en" or "de-AT".
 					Dictionary<string, string> dict = GetDictionary(key);

@@ -233,6 +233,8 @@ public class Track : MonoBehaviour
 			{
 				var part = Instantiate(_preset.leadOut.gameObject).GetComponent<TrackPart>();
 				PlacePart(part);
+				// A new preset is drawn after its lead-out.
+				_preset = null;
 				return part;
 			}
 			_preset = _presets[Random.Range(0, _presets.Count)];
@@ -246,13 +248,11 @@ public class Track : MonoBehaviour
 				return part;
 			}
 		}
-		else
-		{
-			var part = GetOneMorePart(ramp);
-			PlacePart(part);
-			return part;
-		}
-		return null;
+		// A preset without a lead-in gives its first part at once.
+		_presetRemainingParts--;
+		var next = GetOneMorePart(ramp);
+		PlacePart(next);
+		return next;
 	}
 
 	TrackPart GetOneMorePart(float ramp)

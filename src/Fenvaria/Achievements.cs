@@ -51,7 +51,11 @@ namespace Fenvaria {
 		// send a trigger to the achievements manager
 		public void Trigger(string trigger) {
 			foreach(Achievement achievement in achievements) {
+				int timesAchieved = achievement.timesAchieved;
 				achievement.OnTrigger(trigger);
+				if(achievement.timesAchieved > timesAchieved) {
+					Notify(Message.Achieved, achievement);
+				}
 			}
 		}
 		

@@ -119,8 +119,8 @@ public class AdManager : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialAd
                 }
             }
             else if(adToShowProvider == "Nag") {
-                // The nag handler is set again on every poll while waiting, and Leave runs inside
-                // it, so the state returns to Idle once the screen is closed.
+                // The nag handler is set when the screen shows, and Leave runs inside it, so the
+                // state returns to Idle once the screen is closed.
                 nagScreens[adToShowArg].closed = delegate(bool ok) {
                     if(adClosed != null) {
                         adClosed();
@@ -128,9 +128,9 @@ public class AdManager : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialAd
                     this.Leave();
                 };
 
-                // Hit always requests nag screen index 0, so nagScreens must have at least one
-                // entry when a nag ad is configured.
+                // The index is the ad's nag attribute, so nagScreens must hold that entry.
                 nagScreens[adToShowArg].gameObject.SetActive(true);
+                state = State.ShowingAd;
             }
         }
         else if(isShowingAd) {
@@ -359,8 +359,8 @@ public class AdManager : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialAd
             break;
 
             case "nag":
-            // The nag attribute of the ad is not used here; the screen index is always 0.
-            Show("Nag", 0);
+            // The ad's nag attribute names the screen.
+            Show("Nag", ad.nag);
             break;
         }
         return true;

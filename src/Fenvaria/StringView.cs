@@ -42,6 +42,9 @@ namespace Fenvaria {
 			// Reads as object so any stored type can be shown through ToString; a missing key
 			// shows as empty text.
 			string text = store.Get<object>(key, null)?.ToString() ?? string.Empty;
+			if(translate) {
+				text = Tr.anslate(text);
+			}
 			if(format) {
 				// The value goes in as {0}; e.g. formatString "Score: {0}" with 12 gives "Score:
 				// 12".

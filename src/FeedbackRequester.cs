@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Feedback requester (no behaviour)
+/// </summary>
+public class FeedbackRequester : MonoBehaviour
+{
+}
