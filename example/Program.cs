@@ -36,6 +36,9 @@ public static class Program
         while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
         {
             Console.WriteLine(Execute(scene, line.Trim()));
+            // Network answers (the coupon server) come in real time: a short pause between typed
+            // lines lets them in, as a player's pace would.
+            System.Threading.Thread.Sleep(200);
         }
         if (!Engine.quitRequested)
         {

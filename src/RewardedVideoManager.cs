@@ -145,6 +145,10 @@ public class RewardedVideoManager : MonoBehaviour {
 	}
 
 	public void Finish() {
+		// The close callback is dropped with the flow, so a later ad's close doesn't reach it.
+		if (Main.instance.adManager.adClosed == (System.Action)OnVideoFinished) {
+			Main.instance.adManager.adClosed = null;
+		}
 		running = false;
 		state = State.Idle;
 		layer.gameObject.SetActive(false);

@@ -89,6 +89,16 @@ public class GameAdsTests : GameTest
     }
 
     [Fact]
+    public void ACancelledRewardedVideoLeavesLaterAdsAlone()
+    {
+        Do("ShowRewardedVideo");
+        Do("click PrePopupCancel");
+        Assert.True(main.adManager.Hit("titlescreen"));
+        Engine.Step(0.02f);
+        Assert.False(main.rewardedVideoManager.failPopup.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void PremiumUsersGetNoAds()
     {
         main.settings.Set("love", true);
