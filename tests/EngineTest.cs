@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -27,6 +29,18 @@ public abstract class EngineTest : IDisposable
     }
 
     protected string printed { get { return _output.ToString(); } }
+
+    /// <summary>
+    /// A loopback port of the test's own for the coupon server stand-in.
+    /// </summary>
+    protected static int FreePort()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
 
     public virtual void Dispose()
     {

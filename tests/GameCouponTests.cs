@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -11,15 +9,6 @@ public class GameCouponTests : GameTest
     readonly string _codes = Path.GetTempFileName();
     readonly CouponServer.Server _server;
     readonly int _port = FreePort();
-
-    static int FreePort()
-    {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
 
     public GameCouponTests()
     {

@@ -27,15 +27,6 @@ public class LibraryProcedureTests : EngineTest
         Assert.True(sequence.isFinished && !sequence.isRunning);
     }
 
-    static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
     static ProcedureWww Download(string url, float timeout = -1)
     {
         var www = new ProcedureWww(url, timeout);
