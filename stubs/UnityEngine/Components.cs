@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -47,9 +46,7 @@ namespace UnityEngine
         Dictionary<string, float> floats { get { return _floats ??= new Dictionary<string, float>(); } }
 
         public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) { bools.TryGetValue(name, out bool v); return v; }
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { floats.TryGetValue(name, out float v); return v; }
     }
 
     public class AudioClip : Object

@@ -14,8 +14,6 @@ namespace UnityEngine
 
         public float this[int row, int column] => m[column, row];
 
-        public Vector4 GetColumn(int i) => new Vector4(m[i, 0], m[i, 1], m[i, 2], m[i, 3]);
-
         // Zero matrix when not invertible.
         public Matrix4x4 inverse => new Matrix4x4(SN.Matrix4x4.Invert(m, out SN.Matrix4x4 r) ? r : default);
 
@@ -31,7 +29,6 @@ namespace UnityEngine
             return new Vector3(v.X / v.W, v.Y / v.W, v.Z / v.W);
         }
 
-        public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(SN.Vector3.Transform(p.N, m));
         public Vector3 MultiplyVector(Vector3 v) => new Vector3(SN.Vector3.TransformNormal(v.N, m));
     }
 }

@@ -128,7 +128,6 @@ namespace UnityEngine
         public Vector3 velocity;
         public bool useGravity = true;
         public bool isKinematic;
-        public float mass = 1f;
         [NonSerialized] internal HashSet<Collider> touching = new HashSet<Collider>();
     }
 

@@ -107,19 +107,9 @@ namespace UnityEngine
             _pixels = (Color[])colors.Clone();
         }
 
-        public Color[] GetPixels()
-        {
-            return (Color[])_pixels.Clone();
-        }
-
         public Color GetPixel(int x, int y)
         {
             return _pixels[y * width + x];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            _pixels[y * width + x] = color;
         }
 
         public void Apply()

@@ -6,7 +6,6 @@ namespace AppodealAds.Unity.Api
 {
     public static class Appodeal
     {
-        public const int INTERSTITIAL = 1;
         public const int REWARDED_VIDEO = 128;
 
         // Only a test sets this to false, to make ads unavailable.
