@@ -28,7 +28,6 @@ namespace Fenvaria {
 				var child = transform.GetChild(i);
 				child.gameObject.SetActive(child == page);
 			}
-			_done = null;
 			isTransitioning = animate;
 			if (animate) {
 				_endTime = Time.time + transitionDuration;

@@ -1,4 +1,4 @@
-// Stand-in for the LeanTween library: move, scale, rotate and alpha tweens on scaled time.
+// Replacement for the LeanTween library, which no package serves: move, scale, rotate and alpha tweens on scaled time.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
