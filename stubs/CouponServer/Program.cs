@@ -1,4 +1,4 @@
-// Stand-in for the game's coupon server: runs it until stdin closes or Ctrl+C.
+// Stand-in for the game's coupon server: runs it until the process is stopped (Ctrl+C or kill).
 using System;
 using System.Threading;
 
@@ -29,11 +29,7 @@ namespace CouponServer
             var server = new Server(port, codes);
             server.Start();
             Console.WriteLine("coupon server on http://127.0.0.1:" + port + "/");
-            var quit = new ManualResetEventSlim();
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; quit.Set(); };
-            new Thread(() => { while (Console.In.ReadLine() != null) { } quit.Set(); }) { IsBackground = true }.Start();
-            quit.Wait();
-            server.Stop();
+            Thread.Sleep(Timeout.Infinite);
         }
     }
 }
