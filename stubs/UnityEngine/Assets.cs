@@ -21,10 +21,10 @@ namespace UnityEngine
     {
         public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        // Only text assets: the first of <root>/<path>.txt/.xml/.bytes/.json; null when missing.
+        // Only text assets: the first of <root>/<path>.txt or .xml; null when missing.
         public static T Load<T>(string path) where T : Object
         {
-            foreach (string ext in new[] { ".txt", ".xml", ".bytes", ".json" })
+            foreach (string ext in new[] { ".txt", ".xml" })
             {
                 string file = Path.Combine(root, path + ext);
                 if (File.Exists(file))

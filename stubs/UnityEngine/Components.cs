@@ -61,9 +61,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float pitch { get; set; } = 1f;
-        public float volume { get; set; } = 1f;
-        [NonSerialized] public int playCount;
-        [NonSerialized] public AudioClip lastClip;
 
         // Logs "[sound] name" instead of playing.
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
@@ -72,8 +69,6 @@ namespace UnityEngine
             {
                 return;
             }
-            playCount++;
-            lastClip = clip;
             Console.WriteLine("[sound] " + clip.name);
         }
     }

@@ -55,7 +55,6 @@ namespace UnityEngine
 
         // Done only once answered, as in the engine; an unanswered ping never completes.
         public bool isDone { get { return _time >= 0; } }
-        public int time { get { return _time; } }
 
         async void Send(string address)
         {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum LeanTweenType { notUsed, linear, easeOutQuad, easeInQuad, easeInOutQuad }
+public enum LeanTweenType { notUsed, linear, easeOutQuad, easeInOutQuad }
 
 public class LTDescr
 {
@@ -27,7 +27,6 @@ public class LTDescr
         switch (ease)
         {
             case LeanTweenType.easeOutQuad: return t * (2f - t);
-            case LeanTweenType.easeInQuad: return t * t;
             case LeanTweenType.easeInOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
             default: return t;
         }
