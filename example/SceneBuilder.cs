@@ -223,11 +223,11 @@ public static class SceneBuilder
         soulPowerup.transform.localPosition = new Vector3(0f, 1f, 5f);
         soulPowerup.triggerDistance = 3f;
         TrackPart obstacle = Part("Obstacle");
-        Box("Rock", obstacle.transform, new Vector3(1.5f, 0.5f, 5f), Vector3.one).AddComponent<Obstacle>().bonus = 2;
+        Box("Rock", obstacle.transform, new Vector3(1.5f, 0.5f, 5f), Vector3.one, true).AddComponent<Obstacle>().bonus = 2;
         TrackPart trap = Part("Trap", 0f, true, false);
         Box("Trap", trap.transform, new Vector3(0f, 0.5f, 5f), new Vector3(4f, 1f, 1f), true).AddComponent<Trap>();
         TrackPart spikes = Part("Spikes");
-        GameObject spike = Box("Spike", spikes.transform, new Vector3(-1.5f, -1.5f, 5f), Vector3.one);
+        GameObject spike = Box("Spike", spikes.transform, new Vector3(-1.5f, -1.5f, 5f), Vector3.one, true);
         spike.AddComponent<Penetrator>().tweenType = LeanTweenType.easeOutQuad;
         spike.GetComponent<Penetrator>().audioClip = AudioClip.Create("spikes");
         TrackPart mob = Part("Mob");

@@ -13,6 +13,7 @@ public class ColorManager : MonoBehaviour
 	public Color[] colors;
 
 	int _lastIndex = -1;
+	float _lastMeters;
 
 	/// <summary>
 	/// offset, plus days since 1970 when changeDaily, plus one per changeDistance meters, wrapped
@@ -58,7 +59,8 @@ public class ColorManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Howls when the theme changes during a run; outside a run the index is only tracked.
+	/// Howls when the theme changes as a run's meters grow, not when they reset; outside a run the
+	/// index is only tracked.
 	/// </summary>
 	void Update()
 	{
@@ -67,10 +69,12 @@ public class ColorManager : MonoBehaviour
 			return;
 		}
 		int index = ThemeIndex();
-		if (Main.instance.player.gameObject.activeSelf && index != _lastIndex && playGhostHowlOnThemeChange)
+		float meters = Main.instance.player.meters;
+		if (Main.instance.player.gameObject.activeSelf && index != _lastIndex && meters >= _lastMeters && playGhostHowlOnThemeChange)
 		{
 			Main.instance.PlayGhostHowl();
 		}
 		_lastIndex = index;
+		_lastMeters = meters;
 	}
 }

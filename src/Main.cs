@@ -249,6 +249,7 @@ public class Main : MonoBehaviour
         }
         else if (what == SocialManager.Message.Disconnected)
         {
+            settings.Set("gpgLoginAtStartup", false);
             session.Set("gpgConnected", false);
         }
     }
@@ -1064,7 +1065,7 @@ public class Main : MonoBehaviour
         public override void OnEnter(params object[] args)
         {
             // The continue is counted and the credit is taken before the countdown starts.
-            // GameoverState checks credits > 0 before it enters this path.
+            // GameoverState checks credits > 0 and canContinueRun before it enters this path.
             instance.continuesUsedDuringCurrentRun ++;
             instance.TakeCredits(1);
             // The run resumes three seconds after entering, measured in Time.time. The "Update"
@@ -1159,9 +1160,9 @@ public class Main : MonoBehaviour
             }
             else if (trigger == "ContinuePlaying")
             {
-                // With no credits, "ContinuePlaying" does nothing and the trigger is not reported
-                // as handled.
-                if (instance.credits > 0)
+                // With no credits, or with this run's continues used up, "ContinuePlaying" does
+                // nothing and the trigger is not reported as handled.
+                if (instance.credits > 0 && instance.canContinueRun)
                 {
                     GoTo(new PlayState(true));
                 }

@@ -169,6 +169,8 @@ public class Player : MonoBehaviour {
 		xpToBecomeKingOfHell = Main.instance.config.Get<float>("XpToBecomeKingOfHell", 60);
 
 		if (!cont) {
+			// A Died still pending from an aborted run belongs to that run.
+			CancelInvoke("TriggerDied");
 			safePositions.Clear();
 
 			// initial position

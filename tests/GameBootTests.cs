@@ -155,11 +155,13 @@ public class GameBootTests : GameTest
         Assert.False(main.session.Get<bool>("gpgConnected"));
         main.achievementsManager.Trigger("run-1k");
         Assert.Contains("report progress achievementId YOUR_ACHIEVEMENT_ID_RUN_1000 progress 100 ok? False", printed);
+        int from = Reboot();
+        Assert.DoesNotContain("[play games] signed in", printed.Substring(from));
         Do("Achievements");
         Assert.True(main.session.Get<bool>("gpgConnected"));
         Assert.Contains("[achievements] YOUR_ACHIEVEMENT_ID_RUN_1000 progress 100", printed);
 
-        int from = Reboot();
+        from = Reboot();
         Assert.Contains("[play games] signed in", printed.Substring(from));
         Assert.True(main.session.Get<bool>("gpgConnected"));
     }

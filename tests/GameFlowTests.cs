@@ -57,6 +57,12 @@ public class GameFlowTests : GameTest
         Assert.False(main.player.gameObject.activeSelf);
         Assert.Contains("state=TitlePageState page=TitlePage score=1", Do("wait 1"));
         Assert.Equal(0, main.highscore);
+
+        PlayStraight();
+        Do("Back");
+        Do("Abort");
+        PlayStraight();
+        Assert.Contains("state=PlayState", Do("wait 0.5"));
     }
 
     [Fact]
@@ -130,6 +136,12 @@ public class GameFlowTests : GameTest
 
         Assert.Contains("score=1", Do("wait 1.5"));
         Assert.True(main.player.onGround);
+
+        main.GiveCredits(1);
+        FallOff();
+        Do("ContinuePlaying");
+        Assert.Contains("state=GameoverState", Do("wait 0.3"));
+        Assert.Equal(1, main.credits);
     }
 
     [Fact]
@@ -144,6 +156,10 @@ public class GameFlowTests : GameTest
         Do("click PostPopupOk");
         Assert.False(main.rewardedVideoLayer.gameObject.activeSelf);
         Assert.Equal(3, main.credits);
+
+        main.settings.Set("love", true);
+        Do("ShowRewardedVideo");
+        Assert.Contains("credits=6", Do("click PrePopupOk"));
     }
 
     [Fact]

@@ -41,9 +41,9 @@ public class GameRunTests : GameTest
     /// <summary>
     /// A copy of a prefab child from one of preset2's parts, placed in the player's way.
     /// </summary>
-    GameObject PutAhead(int entry, string child, float distance, float side = 0f)
+    GameObject PutAhead(int entry, string child, float distance, float side = 0f, TrackPreset preset = null)
     {
-        GameObject prefab = main.track.preset2.entries[entry].part.transform.Find(child).gameObject;
+        GameObject prefab = (preset ?? main.track.preset2).entries[entry].part.transform.Find(child).gameObject;
         GameObject copy = Object.Instantiate(prefab);
         Vector3 right = Vector3.Cross(Vector3.up, Forward);
         copy.transform.position = new Vector3(Position.x, prefab.transform.localPosition.y, Position.z) + distance * Forward + side * right;
@@ -164,6 +164,12 @@ public class GameRunTests : GameTest
         GameObject text = GameObject.Find("FloatingText(Clone)");
         Assert.NotNull(text);
         Assert.Equal("+2", text.GetComponent<FloatingText>().text);
+
+        Vector3 start = Position;
+        PutAhead(2, "Rock", 5f, 0f, main.track.preset1);
+        PutAhead(2, "Spike", 30f);
+        Assert.Contains("state=PlayState", Do("wait 2"));
+        Assert.True(Vector3.Dot(Position - start, Forward) > 40f);
     }
 
     [Fact]
@@ -242,6 +248,13 @@ public class GameRunTests : GameTest
         Assert.Equal(howls + 1, printed.Split("[sound] ghostHowl").Length);
         main.colorManager.Apply(probe);
         Assert.NotEqual(before, probe.GetComponent<MeshRenderer>().material.color);
+
+        Do("Back");
+        Do("Abort");
+        Do("wait 1");
+        Do("Play");
+        Do("wait 1.6");
+        Assert.Equal(howls + 1, printed.Split("[sound] ghostHowl").Length);
     }
 
     [Fact]

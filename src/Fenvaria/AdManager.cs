@@ -99,7 +99,8 @@ public class AdManager : MonoBehaviour, AppodealAds.Unity.Common.IInterstitialAd
     /// once, because the state leaves WaitingForAdToLoad right after.
     /// </summary>
     private void Update() {
-        if (!haveAds) {
+        // Without ads only the rewarded video that the player asked for still plays.
+        if (!haveAds && (adToShowProvider != "Appodeal" || adToShowArg != RewardedVideoAdType)) {
             return;
         }
 
