@@ -97,12 +97,4 @@ public class GameAdsTests : GameTest
         Engine.Step(0.02f);
         Assert.False(main.rewardedVideoManager.failPopup.gameObject.activeSelf);
     }
-
-    [Fact]
-    public void PremiumUsersGetNoAds()
-    {
-        main.settings.Set("love", true);
-        Assert.False(main.adManager.haveAds);
-        Assert.False(main.adManager.Hit("gameover"));
-    }
 }

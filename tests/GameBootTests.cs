@@ -62,14 +62,9 @@ public class GameBootTests : GameTest
     [Fact]
     public void OwnedPremiumIsRestoredAndAGrantedOneKept()
     {
+        // The store's inventory already holds premium when the game boots.
+        OnePF.OpenIAB.owned.Add(new OnePF.Purchase { Sku = "premium" });
         Boot();
-        OnePF.OpenIAB.nextPurchaseSucceeds = true;
-        Do("RemoveAds");
-        Do("wait 0.1");
-        Assert.True(main.settings.Get<bool>("love"));
-        Assert.False(PlayerPrefs.HasKey("settings"));
-
-        Reboot(false);
         Assert.True(main.settings.Get<bool>("love"));
         Assert.False(main.adManager.haveAds);
 

@@ -19,12 +19,11 @@ public class LibraryProcedureTests : EngineTest
             new ProcedureAction(() => log.Add("b")), new ProcedureSequence(new ProcedureAction(() => log.Add("c"))));
         sequence.Start();
         Assert.Equal(new[] { "a" }, log);
-        Assert.True(sequence.isRunning && wait.isRunning);
         Engine.Run(0.46f);
         Assert.False(wait.isFinished);
         Engine.Run(0.1f);
         Assert.Equal(new[] { "a", "b", "c" }, log);
-        Assert.True(sequence.isFinished && !sequence.isRunning);
+        Assert.True(sequence.isFinished);
     }
 
     static ProcedureWww Download(string url, float timeout = -1)

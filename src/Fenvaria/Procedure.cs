@@ -4,11 +4,9 @@ namespace Fenvaria {
 	/// OnUpdate every frame until Finish.
 	/// </summary>
 	public class Procedure {
-		public bool isRunning { get; private set; }
 		public bool isFinished { get; private set; }
 
 		public void Start() {
-			isRunning = true;
 			OnStart();
 			if (!isFinished) {
 				ProcedureManager.instance.Add(this);
@@ -22,7 +20,6 @@ namespace Fenvaria {
 		}
 
 		protected void Finish() {
-			isRunning = false;
 			isFinished = true;
 		}
 	}

@@ -54,10 +54,5 @@ namespace UnityEngine
         {
             types = new Type[] { requiredComponent };
         }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            types = new Type[] { requiredComponent, requiredComponent2 };
-        }
     }
 }

@@ -30,9 +30,6 @@ namespace UnityEngine
             Encapsulate(b.max);
         }
 
-        public bool Contains(Vector3 p) =>
-            p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-
         public override string ToString() => $"Center: {center}, Extents: {extents}";
     }
 }

@@ -65,11 +65,6 @@ namespace UnityEngine
             return (T)Engine.Clone(original);
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Engine.Clone(original);
-        }
-
         public static void Destroy(Object obj, float t = 0f)
         {
             Engine.Destroy(obj, t);
@@ -115,8 +110,6 @@ namespace UnityEngine
                 AddComponent(type);
             }
         }
-
-        public GameObject gameObject { get { return this; } }
 
         public bool activeSelf { get { return active; } }
 
@@ -222,12 +215,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T[] found = GetComponentsInChildren<T>();
-            return found.Length > 0 ? found[0] : default(T);
-        }
-
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Engine.objects.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray();
@@ -264,11 +251,6 @@ namespace UnityEngine
             set { _gameObject.name = value; }
         }
 
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
@@ -282,11 +264,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return _gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return _gameObject.GetComponentInChildren<T>();
         }
     }
 
@@ -342,11 +319,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             Engine.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

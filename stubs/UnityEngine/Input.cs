@@ -34,19 +34,18 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Backspace, Tab, Return, Escape, Space,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow, DownArrow, RightArrow, LeftArrow,
+        Escape,
+        A, S,
     }
 
     public enum DeviceOrientation
     {
-        Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown,
+        Portrait, LandscapeLeft,
     }
 
     public enum NetworkReachability
     {
-        NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork,
+        ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork,
     }
 
     /// <summary>

@@ -6,21 +6,15 @@ namespace UnityEngine
 {
     public static class Mathf
     {
-        public const float PI = MathF.PI;
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
 
         public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
-        public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
 
         // Like the engine, an empty list gives 0.
-        public static float Min(params float[] v) => v.Length > 0 ? v.Min() : 0f;
         public static int Min(params int[] v) => v.Length > 0 ? v.Min() : 0;
-        public static float Max(params float[] v) => v.Length > 0 ? v.Max() : 0f;
         public static int Max(params int[] v) => v.Length > 0 ? v.Max() : 0;
 
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
@@ -29,9 +23,6 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static float Sin(float f) => MathF.Sin(f);
-        public static float Cos(float f) => MathF.Cos(f);
-        public static float Sqrt(float f) => MathF.Sqrt(f);
-        public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static float Floor(float f) => MathF.Floor(f);
         public static float Round(float f) => MathF.Round(f);
         public static int FloorToInt(float f) => (int)MathF.Floor(f);

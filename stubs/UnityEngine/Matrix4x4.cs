@@ -10,10 +10,6 @@ namespace UnityEngine
 
         Matrix4x4(SN.Matrix4x4 m) { this.m = m; }
 
-        public static Matrix4x4 identity => new Matrix4x4(SN.Matrix4x4.Identity);
-
-        public float this[int row, int column] => m[column, row];
-
         // Zero matrix when not invertible.
         public Matrix4x4 inverse => new Matrix4x4(SN.Matrix4x4.Invert(m, out SN.Matrix4x4 r) ? r : default);
 

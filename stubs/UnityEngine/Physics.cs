@@ -26,8 +26,6 @@ namespace UnityEngine
         public Vector3 point;
         public float distance;
         public Collider collider;
-
-        public Transform transform { get { return collider.transform; } }
     }
 
     public class Collider : Component
@@ -109,7 +107,6 @@ namespace UnityEngine
     {
         public Vector2 offset;
         public Vector2 size = Vector2.one;
-        public bool isTrigger;
 
         internal void FitToSprite()
         {

@@ -16,7 +16,6 @@ namespace UnityEngine
         // max included.
         public static float Range(float min, float max) => min + (max - min) * value;
 
-        public static int RandomRange(int min, int max) => Range(min, max);
         public static float RandomRange(float min, float max) => Range(min, max);
     }
 }

@@ -82,12 +82,6 @@ namespace UnityEngine
             set { _localRotation = _parent != null ? Quaternion.Inverse(_parent.rotation) * value : value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return _parent != null ? Vector3.Scale(_parent.lossyScale, _localScale) : _localScale; }
@@ -100,8 +94,6 @@ namespace UnityEngine
         }
 
         public Vector3 up { get { return rotation * Vector3.up; } }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public int childCount { get { return children.Count; } }
 

@@ -21,7 +21,6 @@ namespace UnityEngine.Events
         [NonSerialized] UnityAction _calls;
 
         public void AddListener(UnityAction call) { _calls += call; }
-        public void RemoveListener(UnityAction call) { _calls -= call; }
         public void Invoke() { _calls?.Invoke(); }
     }
 

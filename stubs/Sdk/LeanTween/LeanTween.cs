@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum LeanTweenType { notUsed, linear, easeOutQuad, easeInOutQuad }
+public enum LeanTweenType { notUsed, easeOutQuad, easeInOutQuad }
 
 public class LTDescr
 {
