@@ -10,12 +10,9 @@ public class GameBootTests : GameTest
     /// Quits (saving the settings) and boots again on the same PlayerPrefs; returns what the new
     /// boot printed from here on.
     /// </summary>
-    int Reboot(bool quit = true)
+    int Reboot()
     {
-        if (quit)
-        {
-            Application.Quit();
-        }
+        Application.Quit();
         int from = printed.Length;
         Boot();
         return from;
