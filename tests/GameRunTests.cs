@@ -39,7 +39,8 @@ public class GameRunTests : GameTest
     }
 
     /// <summary>
-    /// A copy of a prefab child from one of preset2's parts, placed in the player's way.
+    /// A copy of a prefab child from one of a preset's parts (preset2 unless given), placed in the
+    /// player's way.
     /// </summary>
     GameObject PutAhead(int entry, string child, float distance, float side = 0f, TrackPreset preset = null)
     {
