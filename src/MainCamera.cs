@@ -45,9 +45,9 @@ public class MainCamera : MonoBehaviour {
 		if (cameraMode == Mode.FollowPlayer) {
 			var player = Main.instance.player;
 			Vector3 newPosition = player.transform.position;
-			// Camera height eases halfway toward the ground each frame, so a jump lifts the view
-			// only partly and lags behind.
-			float y = player.groundY + 0.5f * (transform.position.y - player.groundY);
+			// Camera height is halfway between the ground and the player, so a jump lifts the view
+			// only partly.
+			float y = player.groundY + 0.5f * (newPosition.y - player.groundY);
 			newPosition.y = y;
 			transform.position = newPosition - _offset;
 		} else if (cameraMode == Mode.TrackTarget) {

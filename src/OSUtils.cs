@@ -13,7 +13,13 @@ public static class OSUtils {
 		AndroidJavaObject a = u.GetStatic<AndroidJavaObject>("currentActivity");
 		AndroidJavaObject pm = a.Call<AndroidJavaObject>("getPackageManager");
 		// Flags of zero request the basic package info only.
-		AndroidJavaObject p = pm.Call<AndroidJavaObject>("getPackageInfo", package, 0x0);
+		// A package that isn't installed makes getPackageInfo throw NameNotFoundException.
+		AndroidJavaObject p = null;
+		try {
+			p = pm.Call<AndroidJavaObject>("getPackageInfo", package, 0x0);
+		}
+		catch (AndroidJavaException) {
+		}
 		if (p != null) {
 			return p.Get<int>("versionCode");
 		}
@@ -38,6 +44,7 @@ public static class OSUtils {
 		for (int i = 0; i < count; i++) {
 			AndroidJavaObject app = list.Call<AndroidJavaObject>("get", i);
 			string name = app.Get<string>("packageName");
+			app.Dispose();
 			if (name.CompareTo(package) == 0) {
 				return true;
 			}

@@ -21,9 +21,8 @@ public class Penetrator : MonoBehaviour {
 	private void Start() {
 		_audioSource = GetComponent<AudioSource>();
 
-		// Range(0,100) gives 0..99, so probability 100 always keeps it and 0 keeps it 1 time in
-		// 100.
-		if (UnityEngine.Random.Range(0, 100) > probability) {
+		// Range(0,100) gives 0..99, so probability 100 always keeps it and 0 never does.
+		if (UnityEngine.Random.Range(0, 100) >= probability) {
 			Destroy(this);
 		}
 	}

@@ -53,14 +53,15 @@ public class RepeatSpriteBoundary : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Reads alignment from the offset of a BoxCollider2D fitted to the sprite; it adds a collider
-	/// to the object each call.
+	/// Reads alignment from the offset of a BoxCollider2D fitted to the sprite, then removes the
+	/// collider.
 	/// </summary>
 	public static SpriteAlignment GetSpriteAlignment(GameObject SpriteObject)
 	{
 		BoxCollider2D boxCollider2D = SpriteObject.AddComponent<BoxCollider2D>();
 		float x = boxCollider2D.offset.x;
 		float y = boxCollider2D.offset.y;
+		UnityEngine.Object.Destroy(boxCollider2D);
 		if (x > 0f && y < 0f) {
 			return SpriteAlignment.TopLeft;
 		}

@@ -109,7 +109,7 @@ public class Tr {
 		}
 		
 		// check whether we are converting to upper or title case
-		bool capitalize = Char.IsUpper(key[1]);
+		bool capitalize = key.Length > 1 && Char.IsUpper(key[1]);
 		
 		bool upper = false;
 		if(key.Length > 2 && char.IsUpper(key[2])) {

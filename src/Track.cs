@@ -362,6 +362,11 @@ public class Track : MonoBehaviour
 				// 3250 built gives 0.5.
 				var ramp = Mathf.Clamp01((nfc - rampStartDistance) / (rampEndDistance - rampStartDistance));
 				var part = CreateOneMorePart(ramp);
+				// Without presets there is nothing to lay.
+				if (part == null)
+				{
+					break;
+				}
 				if (part.allowDirectionChange == true)
 				{
 					// The chance to turn rises from 40% to 90%. At a ramp of 0.5 it is 65%.

@@ -104,7 +104,7 @@ public static class XmlUtils
 			else if (fieldType == "float")
 			{
 				float value = 0f;
-				if (!float.TryParse(strValue, out value))
+				if (!float.TryParse(strValue, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 				{
 					Debug.LogWarning("[!] failed to parse float value for key " + fieldName);
 				}

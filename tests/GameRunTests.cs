@@ -283,18 +283,23 @@ public class GameRunTests : GameTest
     public void RandomTrackCyclesPresetsThroughLeadOutsAndLeadIns()
     {
         Boot();
+        new GameObject("bare").AddComponent<Track>().CreateNeededParts(); // no presets, no parts
+        main.track.preset2.leadIn = null; // from here preset2 starts with its first part
+        int laid = Parts().Count;
         main.track.maxParts = 300;
         main.track.CreateNeededParts();
         List<string> names = Parts().Select(p => p.name).ToList();
+        List<string> firsts = main.track.preset2.entries.Select(e => e.part.name + "(Clone)").Append("Preset1LeadIn(Clone)").ToList();
+        Assert.True(names.Count >= 300);
         Assert.Contains("Trap(Clone)", names);
         Assert.Contains("Obstacle(Clone)", names);
         Assert.Contains("Preset1LeadOut(Clone)", names);
         Assert.Contains("Preset2LeadOut(Clone)", names);
-        for (int i = 0; i + 1 < names.Count; i++)
+        for (int i = laid - 1; i + 1 < names.Count; i++)
         {
             if (names[i].Contains("LeadOut"))
             {
-                Assert.Matches("^Preset[12]LeadIn\\(Clone\\)$", names[i + 1]);
+                Assert.Contains(names[i + 1], firsts);
             }
         }
     }

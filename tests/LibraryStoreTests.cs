@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using Fenvaria;
 using UnityEngine;
@@ -23,7 +24,7 @@ public class LibraryStoreTests : EngineTest
     {
         var a = NewStore("a");
         var values = new object[] { 7, 2.5f, "text", true, new DateTime(2020, 2, 29, 13, 14, 15),
-            new Vector2(1, 2), new Vector3(1, 2, 3), new Vector4(1, 2, 3, 4) };
+            new Vector2(1.5f, 2), new Vector3(1, 2, 3), new Vector4(1, 2, 3, 4) };
         for (int i = 0; i < values.Length; i++)
         {
             a.Set("k" + i, values[i]);
@@ -32,11 +33,23 @@ public class LibraryStoreTests : EngineTest
         a.Set("d", 1.5); // double has no codec: not saved
 
         var b = NewStore("b");
+        var c = NewStore("c");
         b.Merge(a.ToXml());
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a device with a decimal comma
+        try
+        {
+            c.Merge(a.ToXml());
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         for (int i = 0; i < values.Length; i++)
         {
             Assert.Equal(values[i], b.Get<object>("k" + i));
         }
+        Assert.Equal(new Vector2(1.5f, 2), c.Get<Vector2>("k5"));
         Assert.Equal("1", b.Get<XElement>("x").Attribute("n").Value);
         Assert.False(b.HasKey("d"));
 
@@ -84,6 +97,7 @@ public class LibraryStoreTests : EngineTest
         var scratch = NewStore("scratch");
         settings.Set("volume", 9);
         scratch.Set("k", 1);
+        settings.Set<string>("nick", null); // not saved, and the rest still is
         Application.Quit();
         Assert.False(PlayerPrefs.HasKey("scratch"));
         Assert.DoesNotContain("volume", PlayerPrefs.GetString("settings"));
@@ -92,6 +106,7 @@ public class LibraryStoreTests : EngineTest
         var again = NewStore("settings", true, defaults);
         Assert.Equal(9, again.Get<int>("volume"));
         Assert.True(again.Get<bool>("music"));
+        Assert.False(again.HasKey("nick"));
 
         again.obfuscate = false;
         again.Set("volume", 3);

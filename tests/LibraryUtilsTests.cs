@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using Xunit;
 
@@ -17,8 +19,18 @@ public class LibraryUtilsTests : EngineTest
         Assert.False(XmlUtils.GetBoolAttrib(e, "caps", true));
         Assert.True(XmlUtils.GetBoolAttrib(e, "none", true));
 
-        var d = XmlUtils.ParseSimpleDictionary(XElement.Parse(
-            "<d><name>Ann</name><age type='int'>30</age><bad type='int'>x</bad><h type='float'>1.5</h><ok type='bool'>true</ok><v type='vec'>1</v></d>"));
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a device with a decimal comma
+        Dictionary<string, object> d;
+        try
+        {
+            d = XmlUtils.ParseSimpleDictionary(XElement.Parse(
+                "<d><name>Ann</name><age type='int'>30</age><bad type='int'>x</bad><h type='float'>1.5</h><ok type='bool'>true</ok><v type='vec'>1</v></d>"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.Equal("Ann", d["name"]);
         Assert.Equal(30, d["age"]);
         Assert.Equal(0, d["bad"]);

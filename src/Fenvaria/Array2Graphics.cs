@@ -48,10 +48,8 @@ public class Array2Graphics<T>
 
     public void Set(Vector2 p, T value) {
         Vector2 mapped = _transform.MultiplyPoint(p);
-        // A cast truncates toward zero, so points from -1 to 0 land in cell 0, unlike MapToCell,
-        // which uses floor.
-        int i = (int)mapped.x;
-        int j = (int)mapped.y;
+        int i = Mathf.FloorToInt(mapped.x);
+        int j = Mathf.FloorToInt(mapped.y);
         array.Set(i, j, value);
     }
 

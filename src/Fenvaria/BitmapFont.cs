@@ -70,7 +70,10 @@ public class BitmapFont
                 lineWidth += wordWidth;
             }
             else {
-                lines.Add(DeepCopy(line));
+                // A first word wider than the width starts the first line itself.
+                if(line.Length > 0) {
+                    lines.Add(DeepCopy(line));
+                }
                 line = word;
                 lineWidth = wordWidth;
             }

@@ -11,13 +11,14 @@ public class ByteArrayVisualizer : MonoBehaviour
     private Texture2D _texture;
 
     /// <summary>
-    /// Setting the array makes a new texture sized to the grid; the texture and texels are
-    /// recreated only when the array is reassigned.
+    /// Setting the array makes a new texture sized to the grid, destroying the previous one; the
+    /// texture and texels are recreated only when the array is reassigned.
     /// </summary>
     public Array2<byte> array {
         get { return _array; }
         set {
             _array = value;
+            Destroy(_texture);
             _texture = new Texture2D(_array.width, _array.height, TextureFormat.RGB24, false);
             _texels = new Color[_array.width * _array.height];
             GetComponent<RawImage>().texture = _texture;
@@ -26,6 +27,10 @@ public class ByteArrayVisualizer : MonoBehaviour
 
     private void Update() {
         Refresh();
+    }
+
+    private void OnDestroy() {
+        Destroy(_texture);
     }
 
     private void Refresh() {

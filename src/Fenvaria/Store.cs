@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 
 using Object = UnityEngine.Object;
 
@@ -378,7 +379,7 @@ namespace Fenvaria {
 					return defaultValue;
 				}
 				float f;
-				if(Single.TryParse(a.Value, out f)) {
+				if(Single.TryParse(a.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 					return f;
 				}
 				return defaultValue;
@@ -561,6 +562,10 @@ namespace Fenvaria {
 	
 		// element in database
 		static XElement Encode(string key, object value, string encoding = null) {
+			// A null value has no type to encode and isn't saved.
+			if(value == null) {
+				return null;
+			}
 			// Matching is on the exact runtime type, so a subclass or a type with no codec, e.g.
 			// double or long, isn't stored.
 			Codec codec = FindCodec(value.GetType(), encoding);

@@ -16,7 +16,7 @@ namespace UnityEngine
     }
 
     // There is no Java VM here, so constructing one throws, as off a device.
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args)
         {
@@ -27,7 +27,10 @@ namespace UnityEngine
         public T Get<T>(string fieldName) { return default; }
         public T CallStatic<T>(string methodName, params object[] args) { return default; }
         public T GetStatic<T>(string fieldName) { return default; }
+        public void Dispose() { }
     }
+
+    public class AndroidJavaException : Exception { }
 
     public class AndroidJavaClass : AndroidJavaObject
     {
