@@ -9,18 +9,18 @@ public class Mob : MonoBehaviour
 
 	private void Awake()
 	{
-		this.animator = base.GetComponent<Animator>();
-		this.machine = new ObjectStateMachine<Mob>(this);
+		animator = GetComponent<Animator>();
+		machine = new ObjectStateMachine<Mob>(this);
 	}
 
 	private void Start()
 	{
-		this.machine.Enter(new Mob.IdleState(), new object[]{ });
+		machine.Enter(new IdleState());
 	}
 
 	private void Update()
 	{
-		this.machine.Trigger("Update", new object[]{ });
+		machine.Trigger("Update");
 	}
 
 	/// <summary>
@@ -31,13 +31,13 @@ public class Mob : MonoBehaviour
 	{
 		public override void OnEnter(object[] args)
 		{
-			this.instance.animator.SetFloat("Forward", 0f);
-			base.Enter(new Mob.PatrolState(), new object[]{ });
+			instance.animator.SetFloat("Forward", 0f);
+			Enter(new PatrolState());
 		}
 
 		public override void OnResume(ObjectState<Mob> prevState, object retval)
 		{
-			this.instance.animator.SetFloat("Forward", 0f);
+			instance.animator.SetFloat("Forward", 0f);
 		}
 	}
 
@@ -49,7 +49,7 @@ public class Mob : MonoBehaviour
 
 		public override void OnEnter(object[] args)
 		{
-			this.WalkToPartPoint("B", this.B);
+			WalkToPartPoint("B", B);
 		}
 
 		/// <summary>
@@ -58,8 +58,8 @@ public class Mob : MonoBehaviour
 		/// </summary>
 		private void WalkToPartPoint(string label, Vector3 partPoint)
 		{
-			Vector3 targetPoint = this.instance.transform.parent.localToWorldMatrix.MultiplyPoint(partPoint);
-			base.Enter(new Mob.WalkToState(targetPoint, label), new object[]{ });
+			Vector3 targetPoint = instance.transform.parent.localToWorldMatrix.MultiplyPoint(partPoint);
+			Enter(new WalkToState(targetPoint, label));
 		}
 
 		/// <summary>
@@ -68,12 +68,12 @@ public class Mob : MonoBehaviour
 		/// </summary>
 		public override void OnResume(ObjectState<Mob> prevState, object retval)
 		{
-			Mob.WalkToState walkToState = prevState as Mob.WalkToState;
+			WalkToState walkToState = prevState as WalkToState;
 			if (walkToState != null) {
 				if (walkToState.label == "A") {
-					this.WalkToPartPoint("B", this.B);
+					WalkToPartPoint("B", B);
 				} else if (walkToState.label == "B") {
-					this.WalkToPartPoint("A", this.A);
+					WalkToPartPoint("A", A);
 				}
 			}
 		}
@@ -93,8 +93,8 @@ public class Mob : MonoBehaviour
 
 		public override void OnEnter(object[] args)
 		{
-			this.instance.animator.SetFloat("Forward", 1f);
-			base.Enter(new Mob.HeadToState(this.targetPoint), new object[]{ });
+			instance.animator.SetFloat("Forward", 1f);
+			Enter(new HeadToState(targetPoint));
 		}
 
 		/// <summary>
@@ -103,17 +103,15 @@ public class Mob : MonoBehaviour
 		/// </summary>
 		public override void OnResume(ObjectState<Mob> prevState, object retval)
 		{
-			float magnitude = (this.targetPoint - this.instance.transform.position).magnitude;
-			float time = magnitude / 3f;
-			LTDescr lTDescr = LeanTween.move(this.instance.gameObject, this.targetPoint, time);
-			lTDescr.onComplete = delegate {
-				this.Exit(null);
+			float time = (targetPoint - instance.transform.position).magnitude / 3f;
+			LeanTween.move(instance.gameObject, targetPoint, time).onComplete = delegate {
+				Exit(null);
 			};
 		}
 
 		public override void OnExit()
 		{
-			this.instance.animator.SetFloat("Forward", 0f);
+			instance.animator.SetFloat("Forward", 0f);
 		}
 	}
 
@@ -133,12 +131,10 @@ public class Mob : MonoBehaviour
 		/// </summary>
 		public override void OnEnter(object[] args)
 		{
-			this.targetForward = (this.targetPoint - this.instance.transform.position).normalized;
-			Quaternion quaternion = Quaternion.LookRotation(this.targetForward);
-			Vector3 eulerAngles = quaternion.eulerAngles;
-			LTDescr lTDescr = LeanTween.rotate(this.instance.gameObject, eulerAngles, 1f).setEase(LeanTweenType.easeInOutQuad);
-			lTDescr.onComplete = delegate {
-				this.Exit(null);
+			targetForward = (targetPoint - instance.transform.position).normalized;
+			Vector3 eulerAngles = Quaternion.LookRotation(targetForward).eulerAngles;
+			LeanTween.rotate(instance.gameObject, eulerAngles, 1f).setEase(LeanTweenType.easeInOutQuad).onComplete = delegate {
+				Exit(null);
 			};
 		}
 	}

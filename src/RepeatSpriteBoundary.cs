@@ -15,53 +15,53 @@ public class RepeatSpriteBoundary : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		this.sprite = base.GetComponent<SpriteRenderer>();
-		if (!GetSpriteAlignment(base.gameObject).Equals(SpriteAlignment.TopRight)) {
+		sprite = GetComponent<SpriteRenderer>();
+		if (!GetSpriteAlignment(gameObject).Equals(SpriteAlignment.TopRight)) {
 			Debug.LogError("You forgot change the sprite pivot to Top Right.");
 		}
 		// Tile size in world units with this object's scale removed; a grid value of 0 keeps the
 		// sprite's own size on that axis.
-		Vector2 vector = new Vector2(this.sprite.bounds.size.x / base.transform.localScale.x, this.sprite.bounds.size.y / base.transform.localScale.y);
-		Vector3 one = new Vector3(1f, 1f, 1f);
-		if (this.gridX != 0f) {
+		Vector2 tileSize = new Vector2(sprite.bounds.size.x / transform.localScale.x, sprite.bounds.size.y / transform.localScale.y);
+		Vector3 tileScale = new Vector3(1f, 1f, 1f);
+		if (gridX != 0f) {
 			// gridX splits the width into that many tiles, with each copy's scale set to match;
 			// e.g. width 8 and gridX 4 gives 2-unit tiles.
-			float num = this.sprite.bounds.size.x / this.gridX;
-			one.x = num / vector.x;
-			vector.x = num;
+			float tileWidth = sprite.bounds.size.x / gridX;
+			tileScale.x = tileWidth / tileSize.x;
+			tileSize.x = tileWidth;
 		}
-		if (this.gridY != 0f) {
-			float num = this.sprite.bounds.size.y / this.gridY;
-			one.y = num / vector.y;
-			vector.y = num;
+		if (gridY != 0f) {
+			float tileHeight = sprite.bounds.size.y / gridY;
+			tileScale.y = tileHeight / tileSize.y;
+			tileSize.y = tileHeight;
 		}
-		GameObject gameObject = new GameObject();
-		SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
-		gameObject.transform.position = base.transform.position;
-		spriteRenderer.sprite = this.sprite.sprite;
+		GameObject tile = new GameObject();
+		SpriteRenderer spriteRenderer = tile.AddComponent<SpriteRenderer>();
+		tile.transform.position = transform.position;
+		spriteRenderer.sprite = sprite.sprite;
 		// Bounds are rounded, so fractional remainders can add or drop a row or column.
-		for (int i = 0; (float)i * vector.y < Mathf.Round(this.sprite.bounds.size.y); i++) {
-			for (int j = 0; (float)j * vector.x < Mathf.Round(this.sprite.bounds.size.x); j++) {
-				GameObject gameObject2 = UnityEngine.Object.Instantiate(gameObject);
-				gameObject2.transform.position = base.transform.position - new Vector3(vector.x * (float)j, vector.y * (float)i, 0f);
-				gameObject2.transform.localScale = one;
-				gameObject2.transform.parent = base.transform;
+		for (int i = 0; i * tileSize.y < Mathf.Round(sprite.bounds.size.y); i++) {
+			for (int j = 0; j * tileSize.x < Mathf.Round(sprite.bounds.size.x); j++) {
+				GameObject copy = Instantiate(tile);
+				copy.transform.position = transform.position - new Vector3(tileSize.x * j, tileSize.y * i, 0f);
+				copy.transform.localScale = tileScale;
+				copy.transform.parent = transform;
 			}
 		}
-		UnityEngine.Object.Destroy(gameObject);
-		this.sprite.enabled = false;
+		Destroy(tile);
+		sprite.enabled = false;
 	}
 
 	/// <summary>
 	/// Reads alignment from the offset of a BoxCollider2D fitted to the sprite, then removes the
 	/// collider.
 	/// </summary>
-	public static SpriteAlignment GetSpriteAlignment(GameObject SpriteObject)
+	public static SpriteAlignment GetSpriteAlignment(GameObject spriteObject)
 	{
-		BoxCollider2D boxCollider2D = SpriteObject.AddComponent<BoxCollider2D>();
+		BoxCollider2D boxCollider2D = spriteObject.AddComponent<BoxCollider2D>();
 		float x = boxCollider2D.offset.x;
 		float y = boxCollider2D.offset.y;
-		UnityEngine.Object.Destroy(boxCollider2D);
+		Destroy(boxCollider2D);
 		if (x > 0f && y < 0f) {
 			return SpriteAlignment.TopLeft;
 		}

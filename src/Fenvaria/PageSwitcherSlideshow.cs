@@ -15,13 +15,13 @@ namespace Fenvaria
 
 		private void Start()
 		{
-			this._pageSwitcher = base.GetComponent<PageSwitcher>();
+			_pageSwitcher = GetComponent<PageSwitcher>();
 		}
 
 		private void OnEnable()
 		{
-			this._nextSlideTime = Time.time + this.interval;
-			this._currentPageIndex = 0;
+			_nextSlideTime = Time.time + interval;
+			_currentPageIndex = 0;
 		}
 
 		/// <summary>
@@ -30,13 +30,13 @@ namespace Fenvaria
 		/// </summary>
 		private void Update()
 		{
-			if (Time.time > this._nextSlideTime) {
-				this._currentPageIndex++;
-				if (this._currentPageIndex >= this._pageSwitcher.pageCount) {
-					this._currentPageIndex = 0;
+			if (Time.time > _nextSlideTime) {
+				_currentPageIndex++;
+				if (_currentPageIndex >= _pageSwitcher.pageCount) {
+					_currentPageIndex = 0;
 				}
-				this._pageSwitcher.Show(this._currentPageIndex, true, null);
-				this._nextSlideTime = Time.time + this.interval;
+				_pageSwitcher.Show(_currentPageIndex, true, null);
+				_nextSlideTime = Time.time + interval;
 			}
 		}
 	}
