@@ -18,8 +18,6 @@ public class MainCamera : MonoBehaviour {
 
 		_offset = Main.instance.player.transform.position - transform.position;
 
-		Camera camera = GetComponent<Camera>();
-
 		_cameraOrientationObserver = GetComponent<CameraOrientationObserver>();
 		_cameraOrientationObserver.orientationChanged += HandleOrientationChanged;
 	}
@@ -53,8 +51,7 @@ public class MainCamera : MonoBehaviour {
 		} else if (cameraMode == Mode.TrackTarget) {
 			// Moves 5% of the remaining distance per frame, so the approach slows near the target
 			// and depends on frame rate.
-			Vector3 newPosition = Vector3.Lerp(transform.position, (target - _offset), 0.05f);
-			transform.position = newPosition;
+			transform.position = Vector3.Lerp(transform.position, target - _offset, 0.05f);
 		}
 	}
 }

@@ -33,15 +33,14 @@ public class Penetrator : MonoBehaviour {
 			return;
 		}
 		var diff = Main.instance.player.transform.position - transform.position;
-		float magnitude = (diff).magnitude;
+		float magnitude = diff.magnitude;
 		if (magnitude > triggerDistance) {
 			return;
 		}
 
 		_triggered = true;
 
-		var m = LeanTween.move(gameObject, transform.position + penetration * transform.up, duration);
-		m.setEase(tweenType);
+		LeanTween.move(gameObject, transform.position + penetration * transform.up, duration).setEase(tweenType);
 
 		_audioSource.pitch = UnityEngine.Random.Range(0.9f, 1.2f);
 		_audioSource.PlayOneShot(audioClip);

@@ -22,7 +22,7 @@ public class Powerup : MonoBehaviour {
 	private void Update() {
 		if (!_collected) {
 			var diff = Main.instance.player.transform.position - transform.position;
-			float magnitude = (diff).magnitude;
+			float magnitude = diff.magnitude;
 			if (magnitude < triggerDistance) {
 				Collect();
 			}

@@ -82,7 +82,7 @@ public static class XmlUtils
 
 			// Each child element becomes a key named after the element. With a repeated element
 			// name, the last one wins. A missing type attribute means string.
-			string fieldType = XmlUtils.GetStringAttrib(field, "type", "string");
+			string fieldType = GetStringAttrib(field, "type", "string");
 
 			// just these for now
 
@@ -112,7 +112,7 @@ public static class XmlUtils
 			}
 			else if (fieldType == "bool")
 			{
-				dict[fieldName] = (strValue == "true") ? true : false;
+				dict[fieldName] = strValue == "true";
 			}
 			else
 			{

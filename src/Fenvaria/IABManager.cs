@@ -114,7 +114,6 @@ namespace Fenvaria {
 			/// </summary>
 			public override void OnResume(ObjectState<IABManager> prevState, object retval) {
 				if (prevState is QueryingInventoryState) {
-					bool success = (bool)retval;
 					GoTo(new ReadyState());
 				}
 			}

@@ -574,7 +574,6 @@ namespace Fenvaria {
 				return null;
 			}
 			
-			Type t = value.GetType();
 			XElement e = new XElement("entry");
 			e.Add(new XAttribute("type", codec.name));
 			e.Add(new XAttribute("key", key));

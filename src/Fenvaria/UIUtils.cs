@@ -12,7 +12,7 @@ namespace Fenvaria
 	{
 		public static T InstantiateUi<T>(GameObject g) where T : Component
 		{
-			var go = GameObject.Instantiate(g) as GameObject;
+			var go = GameObject.Instantiate(g);
 			var comp = go.GetComponent<T>();
 			if(comp == null)
 			{
