@@ -558,20 +558,20 @@ public class Main : MonoBehaviour
 
     public void DoFloatingText(string text, Vector3 where)
     {
-        GameObject shudText = Instantiate(instance.floatingText) as GameObject;
+        GameObject textObject = Instantiate(instance.floatingText);
         // The text starts 5 units above the point and rises to 6 over two seconds. Its fade lasts
         // 2.3 seconds, slightly longer than the move.
-        shudText.transform.position = where + 5f * Vector3.up;
-        shudText.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
+        textObject.transform.position = where + 5f * Vector3.up;
+        textObject.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
 
         // Make sure this is active for iOS, iPhone5 crashes otherwise
-        shudText.SetActive(true);
+        textObject.SetActive(true);
 
-        FloatingText ft = shudText.GetComponent<FloatingText>();
+        FloatingText ft = textObject.GetComponent<FloatingText>();
         ft.text = text;
-        LeanTween.scale(shudText, new Vector3(0.3f, 0.3f, 1f), 0.3f);
-        LeanTween.move(shudText, where + 6f * Vector3.up, 2f).setEase(LeanTweenType.easeOutQuad);
-        LeanTween.alpha(shudText, 0f, 2.3f);
+        LeanTween.scale(textObject, new Vector3(0.3f, 0.3f, 1f), 0.3f);
+        LeanTween.move(textObject, where + 6f * Vector3.up, 2f).setEase(LeanTweenType.easeOutQuad);
+        LeanTween.alpha(textObject, 0f, 2.3f);
     }
 
     class MenuState : ObjectState<Main>
@@ -1078,11 +1078,11 @@ public class Main : MonoBehaviour
             instance.mainCamera.cameraMode = MainCamera.Mode.TrackTarget;
             instance.mainCamera.target = safePosition.position;
 
-            GameObject instance2 = Instantiate(instance.continueMarker) as GameObject;
-            instance2.transform.SetParent(safePosition.trackPart.gameObject.transform, false);
+            GameObject marker = Instantiate(instance.continueMarker);
+            marker.transform.SetParent(safePosition.trackPart.gameObject.transform, false);
             Vector3 pos = safePosition.position;
             pos.y += 0.05f;
-            instance2.transform.position = pos;
+            marker.transform.position = pos;
         }
 
         public override bool OnTrigger(string trigger, params object[] args)
@@ -1113,9 +1113,9 @@ public class Main : MonoBehaviour
             // so they do not carry into the next run.
             GameObject[] continueMarkers = GameObject.FindGameObjectsWithTag("ContinueMarker");
 
-            foreach (var i in continueMarkers)
+            foreach (var marker in continueMarkers)
             {
-                Destroy(i);
+                Destroy(marker);
             }
 
             // The stored highscore is updated first because the report below reads it back from
@@ -1207,7 +1207,7 @@ public class Main : MonoBehaviour
                 instance.Video_Ad_Already_Showed = true;
                 // The handler is assigned before ShowRewardedVideo so that a close reported right
                 // away still reaches this state. OnExit sets it back to null.
-                instance.adManager.adClosed = OnAdColonyHelperFinished;
+                instance.adManager.adClosed = OnVideoAdClosed;
                 instance.adManager.ShowRewardedVideo();
             }
             else
@@ -1221,7 +1221,7 @@ public class Main : MonoBehaviour
             instance.adManager.adClosed = null;
         }
 
-        void OnAdColonyHelperFinished()
+        void OnVideoAdClosed()
         {
             Done();
         }

@@ -286,13 +286,13 @@ public class Player : MonoBehaviour {
 		gameObject.SetActive(false);
 
 		if (mode == 0) {
-			var pfLevelCompleteEffect = Instantiate(Main.instance.ombraExplodes1);
-			pfLevelCompleteEffect.transform.forward = transform.forward;
-			pfLevelCompleteEffect.transform.position = transform.position;
+			var explosion = Instantiate(Main.instance.ombraExplodes1);
+			explosion.transform.forward = transform.forward;
+			explosion.transform.position = transform.position;
 
-			Main.instance.colorManager.Apply(pfLevelCompleteEffect);
+			Main.instance.colorManager.Apply(explosion);
 
-			pfLevelCompleteEffect.SetActive(true);
+			explosion.SetActive(true);
 
 			// Invoke still runs on an inactive object, so the Died event fires after the explosion
 			// shows.
@@ -347,8 +347,8 @@ public class Player : MonoBehaviour {
 
 			// Armor pieces light up evenly along the meter: with 60 xp and 4 pieces, one every 15
 			// xp.
-			float xpToBecomeAntenna = xpToBecomeKingOfHell / armor.Length;
-			int f = Mathf.Clamp(Mathf.FloorToInt(xp / xpToBecomeAntenna), 0, armor.Length);
+			float xpPerArmorPiece = xpToBecomeKingOfHell / armor.Length;
+			int f = Mathf.Clamp(Mathf.FloorToInt(xp / xpPerArmorPiece), 0, armor.Length);
 			for (var i=0; i<f; i++) {
 				if (!armor[i].activeSelf) {
 					armor[i].SetActive(true);

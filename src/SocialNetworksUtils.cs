@@ -87,7 +87,7 @@ public static class SocialNetworksUtils
 
 	public static string googlePlusName;
 
-	public static bool isGooglePlusAppPreset
+	public static bool isGooglePlusAppPresent
 	{
 		get
 		{
@@ -97,7 +97,7 @@ public static class SocialNetworksUtils
 
 	public static void OpenGooglePlus()
 	{
-		if (isGooglePlusAppPreset == true)
+		if (isGooglePlusAppPresent == true)
 		{
 			Application.OpenURL("gplus://google.com/" + googlePlusName);
 		}

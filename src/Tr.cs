@@ -41,11 +41,11 @@ public class Tr {
 			AndroidJavaClass localeClass = new AndroidJavaClass("java.util.Locale");
 			AndroidJavaObject localeObject = localeClass.CallStatic<AndroidJavaObject>("getDefault");
 			// can't call static "toString" on Locale :-)
-      		var local  = localeObject.Call<string>("getLanguage");
+      		var language = localeObject.Call<string>("getLanguage");
 			var country = localeObject.Call<string>("getCountry");
       		// e.g. language "de" and country "at" give "de-AT"; an empty country gives "de-" which
       		// the CultureInfo constructor rejects, leading to the fallback.
-      		var locale = local + "-" + country.ToUpper();
+      		var locale = language + "-" + country.ToUpper();
 			
 			systemCultureInfo = new CultureInfo(locale);
 			Log.print("[i] Android systemCultureInfo: <" + systemCultureInfo.ToString() + ">");
@@ -155,13 +155,13 @@ public class Tr {
 		}
 		
 		if(args.Length>0) {
-			string[] _args = new string[args.Length];
+			string[] translatedArgs = new string[args.Length];
 			for(int i=0;i<args.Length;++i) {
 				// Each argument is translated too, so a "."-prefixed argument is replaced by its
 				// own translation before formatting.
-				_args[i] = anslate(args[i].ToString());
+				translatedArgs[i] = anslate(args[i].ToString());
 			}
-			val = string.Format(val, _args);
+			val = string.Format(val, translatedArgs);
 		}
 		
 		if(upper) {

@@ -205,7 +205,7 @@ public class Track : MonoBehaviour
 	List<TrackPart> CreateMacro(int[] partIndices)
 	{
 		_preset = _presets[0];
-		var temp = new List<TrackPart>();
+		var macroParts = new List<TrackPart>();
 		foreach (var n in partIndices)
 		{
 			if (n < 0)
@@ -216,10 +216,10 @@ public class Track : MonoBehaviour
 			{
 				var part = _preset.GetPart(n);
 				PlacePart(part);
-				temp.Add(part);
+				macroParts.Add(part);
 			}
 		}
-		return temp;
+		return macroParts;
 	}
 
 	TrackPart CreateOneMorePart(float ramp)
@@ -357,10 +357,9 @@ public class Track : MonoBehaviour
 		{
 			while (_parts.Count < maxParts)
 			{
-				var nfc = lengthBuilt;
 				// Ramp is 0 up to rampStartDistance and 1 past rampEndDistance. With 500 and 6000,
 				// 3250 built gives 0.5.
-				var ramp = Mathf.Clamp01((nfc - rampStartDistance) / (rampEndDistance - rampStartDistance));
+				var ramp = Mathf.Clamp01((lengthBuilt - rampStartDistance) / (rampEndDistance - rampStartDistance));
 				var part = CreateOneMorePart(ramp);
 				// Without presets there is nothing to lay.
 				if (part == null)
@@ -370,24 +369,24 @@ public class Track : MonoBehaviour
 				if (part.allowDirectionChange == true)
 				{
 					// The chance to turn rises from 40% to 90%. At a ramp of 0.5 it is 65%.
-					var pr = Mathf.Lerp(40, 90, ramp);
-					if (Random.RandomRange(0f, 100f) <= pr)
+					var turnProbability = Mathf.Lerp(40, 90, ramp);
+					if (Random.RandomRange(0f, 100f) <= turnProbability)
 					{
 						// Each grace block is drawn independently: up to two on the old heading
 						// before the turn, and one on the new heading after it.
-						var pcghere = Mathf.Lerp(probabilityOfCornerGraceBlockStart, probabilityOfCornerGraceBlockEnd, ramp);
-						if (Random.RandomRange(0f, 100f) < pcghere)
+						var graceBlockProbability = Mathf.Lerp(probabilityOfCornerGraceBlockStart, probabilityOfCornerGraceBlockEnd, ramp);
+						if (Random.RandomRange(0f, 100f) < graceBlockProbability)
 						{
 							CreateGraceBlock();
 						}
-						if (Random.RandomRange(0f, 100f) < pcghere)
+						if (Random.RandomRange(0f, 100f) < graceBlockProbability)
 						{
 							CreateGraceBlock();
 						}
 
 						ChangeDirection();
 
-						if (Random.RandomRange(0f, 100f) < pcghere)
+						if (Random.RandomRange(0f, 100f) < graceBlockProbability)
 						{
 							CreateGraceBlock();
 						}
@@ -433,8 +432,7 @@ public class Track : MonoBehaviour
 		// Grace blocks come from whichever preset is current.
 		if (_preset == null)
 			return;
-		var go = (GameObject)Instantiate(_preset.graceBlock.gameObject);
-		var part = go.GetComponent<TrackPart>();
+		var part = Instantiate(_preset.graceBlock.gameObject).GetComponent<TrackPart>();
 		PlacePart(part);
 	}
 }

@@ -51,9 +51,7 @@ public class TrackPreset : MonoBehaviour
 
 		public TrackPart Instantiate()
 		{
-			var go = (GameObject)Object.Instantiate(part.gameObject);
-
-			return go.GetComponent<TrackPart>();
+			return Object.Instantiate(part.gameObject).GetComponent<TrackPart>();
 		}
 	}
 
@@ -90,8 +88,7 @@ public class TrackPreset : MonoBehaviour
 		var entry = entries[n];
 
 		// Picks by index and ignores the enabled, ramp, period and probability filters.
-		var go = (GameObject)Instantiate(entry.part.gameObject);
-		return go.GetComponent<TrackPart>();
+		return Instantiate(entry.part.gameObject).GetComponent<TrackPart>();
 	}
 
 	public void Reset()
@@ -148,7 +145,7 @@ public class TrackPreset : MonoBehaviour
 			selected.Add(entry);
 		}
 
-		Entry outizio = null;
+		Entry picked = null;
 		// This is a weighted pick over cumulative sums. Weights 2 and 3 give sums 2 and 5; n from
 		// 0 to 4 picks the first entry when n is below 2.
 		int n = Random.Range(0, totSum);
@@ -157,20 +154,20 @@ public class TrackPreset : MonoBehaviour
 			var entry = selected[i];
 			if (entry.cumulativeSum > n)
 			{
-				outizio = entry;
+				picked = entry;
 				break;
 			}
 		}
 
 		// When nothing passes the filters (totSum 0), entries[0] is returned regardless of its
 		// settings.
-		if (outizio == null)
+		if (picked == null)
 		{
-			outizio = entries[0];
+			picked = entries[0];
 		}
 		// The counter advances on every draw, including draws Track rejects for the stairs limits.
-		outizio.cycle = _cycle;
+		picked.cycle = _cycle;
 		_cycle++;
-		return outizio;
+		return picked;
 	}
 }
